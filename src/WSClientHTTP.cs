@@ -9,7 +9,7 @@ using System.Collections.Generic;
 using Jose;
 using RestSharp;
 
-class WSClientHTTP
+public class WSClientHTTP
 {
     private RestClient client;
     private RestRequest request;

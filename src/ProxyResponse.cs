@@ -1,0 +1,6 @@
+public class ProxyResponse
+{
+    public string code;
+    public string data;
+    public string hash;
+}

@@ -1,0 +1,4 @@
+public class TangoLlaveConfiguracion
+{
+    public string llave;
+}

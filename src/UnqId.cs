@@ -1,0 +1,9 @@
+using System;
+
+public static class UnqId
+{
+    public static string GetUnqId()
+    {
+        return HelperHash.GetHash(Environment.MachineName, HashAlgorithmTypes.MD5);
+    }
+}
