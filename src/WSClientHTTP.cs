@@ -136,9 +136,7 @@ public class WSClientHTTP
 
         
 
-        request.Resource = "/balic/public/licencias/unqid/" + UnqId.GetUnqId() + "/" + token;
-        request.Method = Method.GET;
-        IRestResponse response = client.Execute(request);
+        IRestResponse response = client.Execute(new RestRequest("/balic/public/licencias/unqid/" + UnqId.GetUnqId() + "/" + token, Method.GET));
         string jsonResult = response.Content;
   
         return response.StatusCode;
