@@ -137,8 +137,6 @@ public class WSClientHTTP
         
 
         IRestResponse response = client.Execute(new RestRequest("/balic/public/licencias/unqid/" + UnqId.GetUnqId() + "/" + token, Method.GET));
-        string jsonResult = response.Content;
-  
         return response.StatusCode;
     }
 
@@ -208,8 +206,6 @@ public class WSClientHTTP
    
     public ProxyResponse Ping()
     {
-        string m_unqId = UnqId.GetUnqId();
-
         request.Resource = "/getping";
         request.Timeout = 2000;
         IRestResponse response = client.Execute(request);
