@@ -16,13 +16,10 @@ public class WSClientHTTP
 
     public static void WriteLog(string s)
     {
-         StreamWriter sw = null;
-            
-                sw = new StreamWriter(AppDomain.CurrentDomain.BaseDirectory + "\\log.txt", true);
-                sw.WriteLine(DateTime.Now.ToString() + ": " + s);
-                sw.Flush();
-                sw.Close();
-    
+        StreamWriter sw = new StreamWriter(AppDomain.CurrentDomain.BaseDirectory + "\\log.txt", true);
+        sw.WriteLine(DateTime.Now.ToString() + ": " + s);
+        sw.Flush();
+        sw.Close();
     }
     protected string getToken(TangoLlaveConfiguracion llave)
     {
