@@ -267,7 +267,6 @@ public class WSClientHTTP
                 HttpStatusCode resultsetUnqId = setUNQID(tokenobj.token);
                 if (resultsetUnqId == HttpStatusCode.OK)
                 {
-                    request.Method = Method.POST;
                     request.Resource = "/balic/public/licencias";
                     response = client.Execute(request);
                     jsonResult = response.Content;
